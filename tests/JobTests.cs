@@ -29,13 +29,13 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J1_LoginGivesSignedInUser() {
+	public void LoginGivesSignedInUser() {
 		SignOut();
 		Assert.Equal("1001", SignIn().id);
 	}
 
 	[Fact]
-	public void J2_DirectLoginSignsInWithGrade_UnknownGradeFails() {
+	public void DirectLoginSignsInWithGrade_UnknownGradeFails() {
 		User signedIn = null;
 		Authorizer.DirectLogin((User user) => signedIn = user, (string error) => Assert.Fail(error), User.UserGrade.Standard);
 		Assert.Equal(User.UserGrade.Standard, signedIn.grade);
@@ -46,7 +46,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J3_LogoutSignsInAgain_SignedOutGivesFailureThenNull() {
+	public void LogoutSignsInAgain_SignedOutGivesFailureThenNull() {
 		SignIn();
 		string token = Authorizer.GetOAuthAccessToken();
 		User again = null;
@@ -61,7 +61,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J4_DirectLogoutSignsOut() {
+	public void DirectLogoutSignsOut() {
 		SignIn();
 		bool? result = null;
 		Authorizer.DirectLogout((bool signedOut) => result = signedOut, (string error) => Assert.Fail(error));
@@ -70,7 +70,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J5_UpgradeRaisesGrade_NotAboveFails() {
+	public void UpgradeRaisesGrade_NotAboveFails() {
 		Authorizer.DirectLogin((User user) => { }, (string error) => Assert.Fail(error), User.UserGrade.Lite);
 		string success = null, failure = null;
 		Authorizer.Upgrade(User.UserGrade.Limited, (string result) => success = result, (string error) => Assert.Fail(error));
@@ -82,7 +82,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J6_OAuthCredentialsIssuedAtSignIn_EmptyWhenSignedOut() {
+	public void OAuthCredentialsIssuedAtSignIn_EmptyWhenSignedOut() {
 		SignIn();
 		Assert.NotEmpty(Authorizer.GetOAuthAccessToken());
 		Assert.NotEqual(Authorizer.GetOAuthAccessToken(), Authorizer.GetOAuthAccessTokenSecret());
@@ -92,7 +92,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J7_IsAuthorized() {
+	public void IsAuthorized() {
 		SignIn();
 		Assert.True(Authorizer.IsAuthorized());
 		SignOut();
@@ -100,12 +100,12 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J8_IsSandbox() {
+	public void IsSandbox() {
 		Assert.True(Authorizer.IsSandbox());
 	}
 
 	[Fact]
-	public void J9_LoadAchievementsWithDescriptions_InvalidRangeGivesNull() {
+	public void LoadAchievementsWithDescriptions_InvalidRangeGivesNull() {
 		SignIn();
 		IAchievement[] all = null;
 		Achievement.LoadAchievements((IAchievement[] achievements) => all = achievements);
@@ -122,7 +122,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J10_ReportProgressUnlocksAndRelocks_SignedOutGivesFalse() {
+	public void ReportProgressUnlocksAndRelocks_SignedOutGivesFalse() {
 		SignIn();
 		IAchievement first = Load(1, 1)[0];
 		var results = new List<bool>();
@@ -141,7 +141,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J11_J12_UpdateAndReadBadgeCounts() {
+	public void UpdateAndReadBadgeCounts() {
 		int updated = -1;
 		BadgeValue.UpdateBadgeValues((int count) => updated = count);
 		Assert.Equal(5, updated);
@@ -153,7 +153,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void J13_UnsupportedMembersLogSo() {
+	public void UnsupportedMembersLogSo() {
 		SignIn();
 		IAchievement first = Load(1, 1)[0];
 		var log = new StringWriter();
