@@ -252,22 +252,21 @@ public class Achievement : UnityEngine.SocialPlatforms.IAchievement {
 	static Achievement Deserialize(string json) {
 		Hashtable dict = MiniJSON.JsonDecode(json) as Hashtable;
 		if (dict != null) {
-			Achievement user = ConvertFromHashtable(dict);
-			return user;
+			return ConvertFromHashtable(dict);
 		}
 		return null;
 	}
 
 	static Achievement[] DeserializeList(string json) {
 		ArrayList list = MiniJSON.JsonDecode(json) as ArrayList;
-		Achievement[] users = new Achievement[list.Count];
+		Achievement[] achievements = new Achievement[list.Count];
 		int i = 0;
 		foreach (var each in list) {
 			var dict = (Hashtable)each; 
-			users[i] = ConvertFromHashtable(dict);
+			achievements[i] = ConvertFromHashtable(dict);
 			i++;
 		}
-		return users;
+		return achievements;
 	}
 }
 
